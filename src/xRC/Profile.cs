@@ -1,0 +1,74 @@
+using System.Drawing;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Windows.Forms;
+
+namespace xRC
+{
+    /// <summary>
+    /// Written and read with XmlSerializer, so it keeps a public parameterless constructor, and its
+    /// public fields and read/write properties make up the saved data.
+    /// </summary>
+    public class Profile
+    {
+        /// <summary>
+        /// Used by XmlSerializer. The key map stays null and the button count stays zero until they
+        /// are set.
+        /// </summary>
+        public Profile()
+        {
+            mName = "Default";
+        }
+
+        public Profile(string name, int numButtons)
+        {
+            mNumButtons = numButtons;
+            mName = name;
+            // One key map entry per button. Every entry starts null.
+            mKeyMap = new KeyStroke[numButtons];
+        }
+
+        public KeyStroke[] GetKeyMap()
+        {
+            return mKeyMap;
+        }
+
+        public string Name
+        {
+            set { mName = value;}
+            get { return mName; }
+        }
+
+        public Color ProfileColor
+        {
+            set { mColor = value; }
+            get { return mColor; }
+        }
+
+        public int NumButtons
+        {
+            set { mNumButtons = value; }
+            get { return mNumButtons; }
+        }
+    
+        public void Save(string filename)
+        {
+            // Append mode writes after any existing content of the file instead of replacing it.
+            FileStream fs = new FileStream(filename, System.IO.FileMode.Append);
+            XmlWriter writer = System.Xml.XmlWriter.Create(fs);
+            XmlSerializer xmlSrl = new XmlSerializer(this.GetType());
+            xmlSrl.Serialize(writer, this);
+            fs.Close();
+        }
+
+        public string mName;
+        public string mDeviceName;
+
+        public Color mColor;
+        
+        private int mNumButtons;
+
+        public KeyStroke[] mKeyMap;
+    }
+}
