@@ -20,10 +20,9 @@ namespace xRC
         private Device mJoystick = null;
         private Control mParent;
         /// <summary>
-        /// Static and never set back to true, so once any instance is disposed every worker loop
-        /// ends, and a DIThread started later returns at once.
+        /// Cleared by Dispose, which ends this instance's worker loop.
         /// </summary>
-        private static bool bRunning = true;
+        private bool bRunning = true;
         
         /// <summary>
         /// Static and shared by all instances; the worker thread and the polling methods all
@@ -115,8 +114,8 @@ namespace xRC
                 // straight away.
                 testThread = new Thread(new ThreadStart(DIThread));
                 testThread.Start();
-                mJoystick.SetEventNotification(eventInput);
             }
+            mJoystick.SetEventNotification(eventInput);
             
             return true;
         }   

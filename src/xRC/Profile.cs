@@ -54,8 +54,8 @@ namespace xRC
     
         public void Save(string filename)
         {
-            // Append mode writes after any existing content of the file instead of replacing it.
-            FileStream fs = new FileStream(filename, System.IO.FileMode.Append);
+            // Create mode truncates an existing file, so it holds only this profile.
+            FileStream fs = new FileStream(filename, System.IO.FileMode.Create);
             XmlWriter writer = System.Xml.XmlWriter.Create(fs);
             XmlSerializer xmlSrl = new XmlSerializer(this.GetType());
             xmlSrl.Serialize(writer, this);
