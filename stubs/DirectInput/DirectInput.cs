@@ -46,6 +46,7 @@ namespace Microsoft.DirectX.DirectInput
     {
         public Guid InstanceGuid;
         public string ProductName;
+        internal string mFile;
     }
 
     public class DeviceObjectInstance
@@ -126,6 +127,7 @@ namespace Microsoft.DirectX.DirectInput
                 DeviceInstance device = new DeviceInstance();
                 device.InstanceGuid = GuidOf(file);
                 device.ProductName = Path.GetFileName(file);
+                device.mFile = file;
                 devices.Add(device);
             }
             return devices;
@@ -163,7 +165,7 @@ namespace Microsoft.DirectX.DirectInput
                 if (device.InstanceGuid == instance)
                 {
                     mInformation = device;
-                    mFile = Path.Combine(Environment.GetEnvironmentVariable("DIRECTINPUT_DEVICES"), device.ProductName);
+                    mFile = device.mFile;
                 }
             }
         }
@@ -217,7 +219,7 @@ namespace Microsoft.DirectX.DirectInput
                 for (int i = 0; i < 3 + nButtons; i++)
                 {
                     DeviceObjectInstance doi = new DeviceObjectInstance();
-                    doi.ObjectId = i < 3 ? (i << 8) | (int)DeviceObjectTypeFlags.Axis : ((i - 3) << 8) | ButtonType;
+                    doi.ObjectId = i < 3 ? AxisId(i) : ((i - 3) << 8) | ButtonType;
                     objects.Add(doi);
                 }
                 return objects;
@@ -270,7 +272,7 @@ namespace Microsoft.DirectX.DirectInput
                 state.mY = Clamp(values[3], 1);
                 state.mZ = Clamp(values[4], 2);
                 state.mButtons = new byte[values[0]];
-                for (int i = 0; i < values[0] && 5 + i < values.Length; i++)
+                for (int i = 0; i < values[0]; i++)
                 {
                     state.mButtons[i] = (byte)(values[5 + i] != 0 ? 0x80 : 0);
                 }
@@ -283,10 +285,15 @@ namespace Microsoft.DirectX.DirectInput
             Unacquire();
         }
 
+        private static int AxisId(int axis)
+        {
+            return (axis << 8) | (int)DeviceObjectTypeFlags.Axis;
+        }
+
         private int Clamp(int value, int axis)
         {
             InputRange range;
-            if (!mProperties.mRanges.TryGetValue((axis << 8) | (int)DeviceObjectTypeFlags.Axis, out range))
+            if (!mProperties.mRanges.TryGetValue(AxisId(axis), out range))
                 return value;
             return Math.Max(range.Min, Math.Min(range.Max, value));
         }
