@@ -94,13 +94,16 @@ namespace xRC.Tests
         public void InputReceivedFromWorkerWhenPadChanges()
         {
             using (Pad pad = new Pad())
-            using (Input input = NewInput())
+            using (Input input = new Input(new Control()))
             {
                 pad.Write(0);
                 input.Poll();
+                // A change with no handler yet leaves the worker running.
+                pad.Write(0, 2);
+                Thread.Sleep(200);
+                input.InputReceived += new EventHandler(OnInputReceived);
                 pad.Write(0, 3);
-                Assert.True(Pad.WaitFor(delegate { return mReceived != null; }));
-                Assert.NotEqual(0, mReceived.GetButtons()[3]);
+                Assert.True(Pad.WaitFor(delegate { return mReceived != null && mReceived.GetButtons()[3] != 0; }));
                 Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, mReceivedThread);
             }
         }

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Xml.Serialization;
 using Xunit;
@@ -56,6 +57,7 @@ namespace xRC.Tests
         {
             string file = Path.GetTempFileName();
             Profile profile = NewProfile("Racing");
+            profile.ProfileColor = Color.Red;
             profile.Save(file);
             profile.Save(file);
             Profile loaded;
@@ -65,6 +67,7 @@ namespace xRC.Tests
             }
             File.Delete(file);
             Assert.Equal("Racing", loaded.Name);
+            Assert.Equal(Color.Red, loaded.ProfileColor);
             AssertKeyMap(loaded);
         }
     }

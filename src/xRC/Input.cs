@@ -182,25 +182,29 @@ namespace xRC
                 {
                     // Blocks until the device signals new data or Dispose sets the event.
                     eventInput.WaitOne();
-                    // Checked after waking so a wake-up from Dispose ends the loop without
-                    // polling.
-                    if (!bRunning)
-                        return;
-                    
-                    try
+                    // Checked after waking, under the lock that Dispose holds while it clears the
+                    // device, so a wake-up from Dispose ends the loop without polling.
+                    lock (this)
                     {
-                            mJoystick.Poll();
-                            state = mJoystick.CurrentJoystickState;
-                    }
-                    catch (InputException)
-                    {
-                        // A failed read raises no event for this signal.
-                        continue;
+                        if (!bRunning)
+                            return;
+
+                        try
+                        {
+                                mJoystick.Poll();
+                                state = mJoystick.CurrentJoystickState;
+                        }
+                        catch (InputException)
+                        {
+                            // A failed read raises no event for this signal.
+                            continue;
+                        }
                     }
 
                     InputArgs args = new InputArgs();
                     args.state = state;
-                    InputReceived(this, args);
+                    if (InputReceived != null)
+                        InputReceived(this, args);
                     
                 }
             }    
@@ -376,6 +380,7 @@ namespace xRC
                 // A Device is created for each attached controller only to read its product name.
                 Device dev = new Device(device.InstanceGuid);
                 deviceList.Add(dev.DeviceInformation.ProductName);  
+                dev.Dispose();
             
             }  
             
@@ -481,14 +486,17 @@ namespace xRC
         /// </summary>
         public void Dispose()
         {
-            // Cleared before the event is set, so the woken thread sees it and returns.
-            bRunning = false;
-            if (mJoystick != null)
+            lock (this)
             {
-                // Unacquire releases exclusive access before the device is disposed.
-                mJoystick.Unacquire();
-                mJoystick.Dispose();
-                mJoystick = null;
+                // Cleared before the event is set, so the woken thread sees it and returns.
+                bRunning = false;
+                if (mJoystick != null)
+                {
+                    // Unacquire releases exclusive access before the device is disposed.
+                    mJoystick.Unacquire();
+                    mJoystick.Dispose();
+                    mJoystick = null;
+                }
             }
             if(eventInput != null)
                 eventInput.Set(); //To break out of the thread waiting room

@@ -40,10 +40,21 @@ namespace xRC
             get { return mName; }
         }
 
+        [XmlIgnore]
         public Color ProfileColor
         {
             set { mColor = value; }
             get { return mColor; }
+        }
+
+        /// <summary>
+        /// The color as saved: Color has no settable properties, so XmlSerializer keeps its text.
+        /// </summary>
+        [XmlElement("ProfileColor")]
+        public string ProfileColorText
+        {
+            set { mColor = (Color)new ColorConverter().ConvertFromInvariantString(value); }
+            get { return new ColorConverter().ConvertToInvariantString(mColor); }
         }
 
         public int NumButtons
@@ -65,6 +76,7 @@ namespace xRC
         public string mName;
         public string mDeviceName;
 
+        [XmlIgnore]
         public Color mColor;
         
         private int mNumButtons;

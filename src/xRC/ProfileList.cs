@@ -71,13 +71,14 @@ namespace xRC
             // returned.
             try
             {
-                FileStream fs = new FileStream(filename, System.IO.FileMode.Open);
-                XmlReader reader = System.Xml.XmlReader.Create(fs);
-                XmlSerializer xmlSrl = new XmlSerializer(profiles.GetType());
+                // The file is closed also when it can't be read.
+                using (FileStream fs = new FileStream(filename, System.IO.FileMode.Open))
+                {
+                    XmlReader reader = System.Xml.XmlReader.Create(fs);
+                    XmlSerializer xmlSrl = new XmlSerializer(profiles.GetType());
 
-                profiles = (ProfileList)xmlSrl.Deserialize(reader);
-
-                fs.Close();
+                    profiles = (ProfileList)xmlSrl.Deserialize(reader);
+                }
             }
             catch (Exception)
             {
