@@ -8,7 +8,7 @@ namespace xRC
 {
     /// <summary>
     /// Written and read with XmlSerializer, so it keeps a public parameterless constructor, and its
-    /// public fields and read/write properties make up the saved data.
+    /// public fields and read/write properties, less those marked XmlIgnore, make up the saved data.
     /// </summary>
     public class Profile
     {
