@@ -46,16 +46,16 @@ namespace xRC
 
             switch (mModifier)
             {
-                case 0:
+                case (int)ModifierKey.NONE:
                     ret = -1;
                     break;
-                case 1:
+                case (int)ModifierKey.CTRL:
                     ret = 17;   // ctrl
                     break;
-                case 2:
+                case (int)ModifierKey.SHIFT:
                     ret = 16;   // shift
                     break;
-                case 4:
+                case (int)ModifierKey.ALT:
                     ret = 18;   // alt
                     break;
                 default:
