@@ -15,7 +15,7 @@ namespace xRC
         /// </summary>
         public void AddProfile(Profile profile)
         {
-            bool BAlreadyExist=false;
+            bool bAlreadyExist=false;
             int i=0;
             foreach (Profile pf in mProfiles)
             {
@@ -24,12 +24,12 @@ namespace xRC
                     // The indexer setter changes the list version, so the break right after is
                     // needed to keep the enumerator from throwing.
                     mProfiles[i] = profile;
-                    BAlreadyExist = true;
+                    bAlreadyExist = true;
                     break;
                 }
                 i++;
             }
-            if (BAlreadyExist == false)
+            if (bAlreadyExist == false)
             {
                 mProfiles.Add(profile);
             }
