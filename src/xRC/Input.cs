@@ -275,9 +275,6 @@ namespace xRC
             if (mJoystick == null)
                 return null;
 
-            DeviceCaps dc = mJoystick.Caps;
-            int nAxii = dc.NumberAxes;
-            
             string[] arNames = new string[16];
             // Compass order going anticlockwise from N; the right stick's "E" lands at 1 * 8 + 6 =
             // 14.
