@@ -31,7 +31,7 @@ namespace xRC
         public static JoystickState state = new JoystickState(); 
         
         private AutoResetEvent eventInput;
-        private Thread testThread;
+        private Thread inputThread;
 
         /// <summary>
         /// Constructor
@@ -106,14 +106,14 @@ namespace xRC
             }
 
             // Created at most once per instance; later calls reuse the thread and event.
-            if (testThread == null && eventInput == null)
+            if (inputThread == null && eventInput == null)
             {
                 //Setup to run in a seperate thread
                 eventInput = new AutoResetEvent(false);
                 // eventInput must exist before the thread starts, because DIThread waits on it
                 // straight away.
-                testThread = new Thread(new ThreadStart(DIThread));
-                testThread.Start();
+                inputThread = new Thread(new ThreadStart(DIThread));
+                inputThread.Start();
             }
             mJoystick.SetEventNotification(eventInput);
             
